@@ -53,9 +53,9 @@ namespace pclpvscfg
 			new VSVersion("2015", "14", "vs2015", @"\VC\"),
 			new VSVersion("2013", "12", "vs2013", @"\VC\"),
 			new VSVersion("2012", "11", "vs2012", @"\VC\"),
-			new VSVersion("2010", "10", "vs2010", @"\VC\", false),
-			new VSVersion("2008", "9", "vs2008", @"\VC\", false),
-			new VSVersion("2005", "8", "vs2005", @"\VC\", false)
+			new VSVersion("2010", "10", "vs2010", @"\VC\", true),
+			new VSVersion("2008", "9", "vs2008", @"\VC\", true),
+			new VSVersion("2005", "8", "vs2005", @"\VC\", true)
 		};
 
 		public Main()

@@ -6,12 +6,15 @@ using Xunit;
 
 namespace pclpvscfg.Tests
 {
-	public class StartTests
+	/// <summary>
+	/// Gives each test an empty folder at VSWHERE_ROOT, to make installations in.
+	/// </summary>
+	public abstract class Installations
 	{
 		// Letters only, so that no year or version number turns up in an installation path by accident
 		public static readonly string Root = Path.Combine(Path.GetTempPath(), "pclpvscfg-tests");
 
-		public StartTests()
+		protected Installations()
 		{
 			if (Directory.Exists(Root))
 			{
@@ -31,7 +34,10 @@ namespace pclpvscfg.Tests
 			File.WriteAllText(Path.Combine(path, tools, "vcvarsall.bat"), "");
 			return path;
 		}
+	}
 
+	public class StartTests : Installations
+	{
 		[Fact]
 		public void StartListsEveryInstallation()
 		{
